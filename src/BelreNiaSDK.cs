@@ -7,14 +7,12 @@ using System.IO;
 using System.Windows.Forms;
 using System.Diagnostics;
 
-using Security;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Principal;
 using intherang.mvc.communication;
 using sample_visual_c_sharp_aes256_alrino_net;
 using Microsoft.Win32;
-using SDKGM;
 
 namespace ZalreTix
 {

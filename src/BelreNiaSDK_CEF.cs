@@ -5,6 +5,7 @@ using System.Text;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Diagnostics;
+using intherang.mvc.communication;
 
 namespace ZalreTix
 {
@@ -47,6 +48,11 @@ namespace ZalreTix
         /// index into it; none maps to the empty first entry.
         /// </summary>
         public enum eOauthType { none, google, facebook, brivevex, pgmangames, kakao };
+
+        /// <summary>
+        /// Browser failures; the number is what the callback receives, e.g. ["error","-9"].
+        /// </summary>
+        public enum eErrType { ERR_NOT_FOUND_BROWSER = -9 };
         
         /// <summary>
         /// Callback that receives the result code and the keep-login flag once the browser reports
@@ -235,7 +241,7 @@ namespace ZalreTix
         { 
             if( BrowserProcess != null  )
             {
-                List<IntPtr> processWindow = BelreNiaSDK.FindWindowsWithText("BelreNiaSDK Auth", BrowserProcess.Id);
+                List<IntPtr> processWindow = (List<IntPtr>)BelreNiaSDK.FindWindowsWithText("BelreNiaSDK Auth", BrowserProcess.Id);
                 if ( processWindow.Count > 0 )
                 {
                     BrowserHandle = processWindow[0];

@@ -127,7 +127,7 @@ namespace ZalreTix
             if (mPurchaseBox != null)
             {
                 BelreNiaSDK_Result result = new BelreNiaSDK_Result();
-                result.Code = (int)StateCode.eStateCdoe.PURCHASE_DIALOG_OPEN_ALREADY;
+                result.Code = (int)StateCode.eStateCdoe.ERROR_CODE_PURCHASE_DIALOG_OPEN_ALREADY;
                 result.returnMessage = "Purchase Dialog open alreay";
                 // q is invoked without a null check here and in the other rejections below, so a
                 // handler must be subscribed before calling.

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using System.Security.Cryptography;
 using System.Runtime.InteropServices;
 using JsonFx.Json;
-using BelreNiaSDK;
+using static ZalreTix.BelreNiaSDK;
 
 namespace ZalreTix
 {

@@ -15,7 +15,13 @@ namespace ZalreTix
     /// </summary>
     public class SDKHttp
     {
+        #region CallBack
+        /// <summary>
+        /// Shared response callback; a handler is expected to unsubscribe itself once it has
+        /// handled its response.
+        /// </summary>
         public delegate bool RequestDoWork(String req, BelreNiaSDK_Result result);
+        #endregion
         public event RequestDoWork RequestHandler;
         private HttpWebRequest wreq;
         private System.IO.Stream PostDatasatream;
@@ -79,6 +85,9 @@ namespace ZalreTix
                 wreq = (HttpWebRequest)WebRequest.Create(resuri.Uri);
                 wreq.Method = type;
                 wreq.ContentType = "application/json";
+
+                if (header != null)
+                    wreq.Headers.Add("Authorization", header);
 
             }else if(type.Equals("DELETE"))
             {

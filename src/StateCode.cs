@@ -40,6 +40,9 @@ namespace ZalreTix
             ERROR_CODE_LOGIN_USR_INFO_NULL = -503,  // userinfo가 없는 경우
             ERROR_CODE_LOGIN_API_ERROR = -504,  // API에러
             ERROR_CODE_LOGIN_SESSION_ERROR = -13,  // 잘못된 토큰
+            ERROR_CODE_LOGIN_FOREIGN_USER = -16,
+            ERROR_CODE_LOGIN_REMAIN_3_YEARS = -17,
+            ERROR_CODE_LOGIN_OUT_RESIDENCE = -18,
 
              /// AuthValid
             ERROR_CODE_AUTH_BUILD = -90,  /// SDK 초기화 에러
@@ -51,6 +54,8 @@ namespace ZalreTix
             ERROR_CODE_IAB_PURCHASE_ID_WORNG = -92,  // iab purchase idused error
             ERROR_CODE_IAB_PURCHASE_PAYLOAD_WORNG = -93,
             ERROR_CODE_IAB_INITIALIZTION = -94,
+            ERROR_CODE_PURCHAES_WRONG_ORDERID = -95,
+            ERROR_CODE_PURCHAES_WRONG_POINT = -96,
 
             ////  Userinfo state
             ERROR_CODE_USER_INFO_ERROR = -10,
@@ -196,6 +201,18 @@ namespace ZalreTix
                     case eStateCdoe.ERROR_CODE_LOGIN_SESSION_ERROR:
                         {
                             return "ERROR_CODE_LOGIN_SESSION_ERROR";
+                        }
+                    case eStateCdoe.ERROR_CODE_LOGIN_FOREIGN_USER:
+                        {
+                            return "ERROR_CODE_LOGIN_FOREIGN_USER";
+                        }
+                    case eStateCdoe.ERROR_CODE_LOGIN_REMAIN_3_YEARS:
+                        {
+                            return "ERROR_CODE_LOGIN_REMAIN_3_YEARS";
+                        }
+                    case eStateCdoe.ERROR_CODE_LOGIN_OUT_RESIDENCE:
+                        {
+                            return "ERROR_CODE_LOGIN_OUT_RESIDENCE";
                         }
                 }
             }

@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+using ZalreTix;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ZalreTix.Tests
+{
+    /// <summary>
+    /// What the tests share: the game's start-up, waiting for the SDK's callbacks (which come on
+    /// its HTTP threads) while pumping this thread's windows, and the stand-in server's control call.
+    /// </summary>
+    static class Sdk
+    {
+        public const string AppId = "test-app";
+
+        public static string StoreFile
+        {
+            get { return Directory.GetCurrentDirectory() + "\\infoBelreNia.otk"; }
+        }
+
+        /// <summary>
+        /// Starts the SDK as a game does, reading both paths from the registry again.
+        /// </summary>
+        public static void Init()
+        {
+            BelreNiaSDK.browserPath = string.Empty;
+            BelreNiaSDK.DataPath = string.Empty;
+            Assert.Equal(0, BelreNiaSDK.Initiailzation(AppId).Code);
+        }
+
+        public static void WaitFor(Func<bool> done, int seconds = 20)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (!done())
+            {
+                Assert.True(DateTime.Now < end, "timed out");
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>
+        /// Sets the store account's cash, testerFlag or promotion on the stand-in server.
+        /// </summary>
+        public static void Control(string form)
+        {
+            using (WebClient client = new WebClient())
+            {
+                client.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+                client.UploadString("http://www.pritanor.example/standin/control", form);
+            }
+        }
+
+        /// <summary>
+        /// Signs the store session out locally, without a server call.
+        /// </summary>
+        public static void SignOut()
+        {
+            BelreNiaSDK.BelreNiaSesssion.resetSession(string.Empty, string.Empty, string.Empty);
+            BelreNiaSDK.BelreNiaSesssion.KeepKLogin = false;
+            BelreNiaSDK.DeleteOTK(StoreFile);
+        }
+
+        /// <summary>
+        /// The store's code grant, as the bar makes it with the browser's answer; returns the token.
+        /// </summary>
+        public static string SignIn(bool keepLogin = false)
+        {
+            Init();
+            SignOut();
+            string token = null;
+            Session.SessionResult handler = (t, r) => token = t;
+            BelreNiaSDK.BelreNiaSesssion.bindSessionResult(handler);
+            BelreNiaSDK.BelreNiaSesssion.AppLogin("[\"code\",\"code-1\"]", keepLogin, false);
+            WaitFor(() => token != null);
+            BelreNiaSDK.BelreNiaSesssion.releaseSessionResult(handler);
+            Assert.NotEqual(string.Empty, token);
+            return token;
+        }
+    }
+}
