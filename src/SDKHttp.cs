@@ -136,6 +136,7 @@ namespace ZalreTix
                 StreamReader reader = new StreamReader(respStream);
                 //read Response
                 string responseString = reader.ReadToEnd();
+                httpResponse.Close();
                 Console.WriteLine(responseString);
                 //print the status code
                 Console.WriteLine("Response Code: " + (int)httpStatusCode + " - " + httpStatusCode.ToString());
@@ -156,7 +157,10 @@ namespace ZalreTix
             {
                 r.Success = true;
                 r.Code = (int)wresp.StatusCode;
-                result = RequestHandler(readerPost.ReadToEnd(), r);
+                // Closing hands the connection back; without it a host's connections run out.
+                string answer = readerPost.ReadToEnd();
+                wresp.Close();
+                result = RequestHandler(answer, r);
             } 
             return result;
         }
