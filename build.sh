@@ -12,3 +12,5 @@ mkdir -p stubs/bin/launcher/data
 cp stubs/bin/hostbuild/HostStandIn.exe stubs/bin/launcher/cefBelreNiaSDK.exe
 cp stubs/bin/hostbuild/HostStandIn.exe stubs/bin/launcher/UpdateChecker.exe
 gcc -shared -fPIC -o stubs/bin/libuser32.so stubs/user32.c
+# BelreNiaSDK.EnumWindows imports "user32.Dll"; Mono looks that name up case by case.
+ln -sf libuser32.so stubs/bin/libuser32.Dll.so

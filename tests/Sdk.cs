@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Windows.Forms;
@@ -42,6 +43,32 @@ namespace ZalreTix.Tests
                 Application.DoEvents();
                 Thread.Sleep(20);
             }
+        }
+
+        /// <summary>
+        /// Closes the browser bar that a test left open, as the bar's own close would.
+        /// </summary>
+        public static void CloseBar()
+        {
+            BelreNiaSDK.CloseBrowser();
+            foreach (Connection bar in Application.OpenForms.OfType<Connection>().ToList())
+                bar.Close();
+        }
+
+        public static void ClearStarted()
+        {
+            File.WriteAllText(Environment.GetEnvironmentVariable("STANDIN_LOG"), string.Empty);
+        }
+
+        /// <summary>
+        /// Waits for the line a stand-in program writes when the SDK starts it.
+        /// </summary>
+        public static string StartedLine(string text)
+        {
+            string line = null;
+            WaitFor(() => (line = File.ReadAllLines(Environment.GetEnvironmentVariable("STANDIN_LOG"))
+                .LastOrDefault(l => l.Contains(text))) != null);
+            return line;
         }
 
         /// <summary>

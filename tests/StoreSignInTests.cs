@@ -31,9 +31,7 @@ namespace ZalreTix.Tests
         public void Dispose()
         {
             BelreNiaSDK.BelreNiaSesssion.releaseSessionResult(handler);
-            foreach (Connection bar in Application.OpenForms.OfType<Connection>().ToList())
-                bar.Close();
-            BelreNiaSDK.CloseBrowser();
+            Sdk.CloseBar();
             Sdk.Init();
         }
 
@@ -119,13 +117,12 @@ namespace ZalreTix.Tests
         [Fact]
         public void BrowserBar_StartsTheBrowserAndItsXCancels()
         {
+            Sdk.ClearStarted();
             Connection bar = OpenBar();
 
             Assert.Equal("샘플게임즈 인증중입니다", bar.Controls.Find("lbInfoText", true)[0].Text);
             Assert.Equal(BelreNiaSDK_CEF.eOauthType.pgmangames, bar.OauthType);
-            string started = null;
-            Sdk.WaitFor(() => (started = File.ReadAllLines(Environment.GetEnvironmentVariable("STANDIN_LOG"))
-                .LastOrDefault(l => l.Contains("client_id=" + Sdk.AppId))) != null);
+            string started = Sdk.StartedLine("client_id=" + Sdk.AppId);
             Assert.StartsWith("cefBelreNiaSDK.exe <arg>https://auth.pritanor.example/oauth2/authorize?client_id=test-app&", started);
             Assert.Contains("</arg><type>pgmangames</type><parent>", started);
 

@@ -138,14 +138,6 @@ namespace ZalreTix.facebook
                     }
                     return BelreNiaSDK.eSessionOpenType.SESSION_CONNECTED;
                 }
-
-                bool b = this.FBSession.KeepKLogin;
-                // An expired token string is passed where AppLogin expects a JSON array, so it
-                // takes the invalid-token failure path.
-                AppLogin(FBSession.get(facebookSession.SESSION_ACCESS) ,b , true);
-
-
-                return BelreNiaSDK.eSessionOpenType.SESSION_CONNECTED;
             }
 
 
