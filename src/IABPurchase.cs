@@ -200,15 +200,10 @@ namespace ZalreTix
             IABPurchase iab = BelreNiaSDK.getIAB_instance();          
             
             PurchaseForm purchase;
-            // The form is stored on the shared instance only when this is another instance, so
+            // The form is stored on the shared instance, whichever instance shows it, so
             // CloseDilaog on the shared one can reach it.
-            if (!iab.Equals(this))
-            {
-                iab.mPurchaseBox = new PurchaseForm();
-                purchase = iab.mPurchaseBox;
-            }
-            else
-                purchase = new PurchaseForm();
+            iab.mPurchaseBox = new PurchaseForm();
+            purchase = iab.mPurchaseBox;
 
             purchase.SetPurchase(mOrderID, mPoint, mTest);
 

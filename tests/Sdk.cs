@@ -2,8 +2,11 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
+using intherang.mvc.communication;
 using Xunit;
 using ZalreTix;
 
@@ -108,6 +111,27 @@ namespace ZalreTix.Tests
             BelreNiaSDK.BelreNiaSesssion.releaseSessionResult(handler);
             Assert.NotEqual(string.Empty, token);
             return token;
+        }
+
+        /// <summary>
+        /// What the browser posts to the bar's window, handed to its WndProc in this process.
+        /// </summary>
+        public static void Post(Connection bar, string answer)
+        {
+            MessageSender.Win32API.COPYDATASTRUCT cds = new MessageSender.Win32API.COPYDATASTRUCT();
+            cds.cbData = (uint)answer.Length + 1;
+            cds.lpData = answer;
+            IntPtr data = Marshal.AllocHGlobal(Marshal.SizeOf(cds));
+            try
+            {
+                Marshal.StructureToPtr(cds, data, false);
+                object[] message = { Message.Create(bar.Handle, MessageSender.Win32API.WM_COPYDATA, IntPtr.Zero, data) };
+                typeof(Connection).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(bar, message);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(data);
+            }
         }
     }
 }

@@ -1,10 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using intherang.mvc.communication;
 using Xunit;
 using ZalreTix;
 
@@ -145,33 +142,12 @@ namespace ZalreTix.Tests
             Assert.Empty(Application.OpenForms.OfType<Connection>());
         }
 
-        /// <summary>
-        /// What the browser posts to the bar's window, handed to its WndProc in this process.
-        /// </summary>
-        static void Post(Connection bar, string answer)
-        {
-            MessageSender.Win32API.COPYDATASTRUCT cds = new MessageSender.Win32API.COPYDATASTRUCT();
-            cds.cbData = (uint)answer.Length + 1;
-            cds.lpData = answer;
-            IntPtr data = Marshal.AllocHGlobal(Marshal.SizeOf(cds));
-            try
-            {
-                Marshal.StructureToPtr(cds, data, false);
-                object[] message = { Message.Create(bar.Handle, MessageSender.Win32API.WM_COPYDATA, IntPtr.Zero, data) };
-                typeof(Connection).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(bar, message);
-            }
-            finally
-            {
-                Marshal.FreeHGlobal(data);
-            }
-        }
-
         [Fact]
         public void BrowserAnswer_SignsInWithKeepLogin()
         {
             Connection bar = OpenBar();
 
-            Post(bar, "//:<code-from-browser&|&1>://");
+            Sdk.Post(bar, "//:<code-from-browser&|&1>://");
             Sdk.WaitFor(() => token != null);
 
             Assert.NotEqual(string.Empty, token);
@@ -188,7 +164,7 @@ namespace ZalreTix.Tests
         {
             Connection bar = OpenBar();
 
-            Post(bar, answer);
+            Sdk.Post(bar, answer);
 
             Assert.Equal(string.Empty, token);
             Assert.False(result.Success);
