@@ -456,16 +456,16 @@ namespace ZalreTix
             {
                 return false;
             }
-            // Adds a new handler every time without removing old ones, so each later request on
-            // the shared sdkHttp also calls this handler again.
+            // The handler removes itself when the store's answer, the app's page address, arrives.
             sdkHttp.RequestHandler += new SDKHttp.RequestDoWork(AppDetailPageUrl_RequestHandler);
-            sdkHttp.Start("GET", "http://...", null,null);
+            sdkHttp.Start("GET", StoreUrl.MobileUrl + "/info_serv/appdetail", null, "appid=" + appId);
             return true;
         }
         private static bool AppDetailPageUrl_RequestHandler(String req, BelreNiaSDK_Result result)
         {
-
-            FindOpenlauncher(req);
+            sdkHttp.RequestHandler -= new SDKHttp.RequestDoWork(AppDetailPageUrl_RequestHandler);
+            if (FindOpenlauncher(req) == false)
+                StartLauncherProcess(req);
             return true;
         }
         public static bool FindOpenlauncher(string AppPageUrl)

@@ -9,20 +9,26 @@ namespace ZalreTix
     {
         public JSONAppListArray mApplist;
 
+        /// <summary>
+        /// Asks the store for the player's games on the caller's thread, so mApplist is set when
+        /// this returns.
+        /// </summary>
         public void Start(string point)
         {
-
+            string token = "bearer " + BelreNiaSDK.BelreNiaSesssion.get(Session.SESSION_ACCESS);
+            BelreNiaSDK.BelreNiaSDKHttp.RequestHandler += new SDKHttp.RequestDoWork(AppListRequestDoWork);
+            BelreNiaSDK.BelreNiaSDKHttp.Start("GET", StoreUrl.MyAppList, token, null, true);
         }
 
+        private bool AppListRequestDoWork(string req, BelreNiaSDK_Result result)
+        {
+            BelreNiaSDK.BelreNiaSDKHttp.RequestHandler -= new SDKHttp.RequestDoWork(AppListRequestDoWork);
+            return AppList(req);
+        }
 
         private bool AppList(string list)
         {
-            // test data 
-            string test = "{\"applist\":[{ \"appSeq\": \"1\", \"appName\": \"맥스포커\", \"iconImage\": \"http://dev.appcatalog.example/data/img/com.badugi_icon.png\", \"point\": \"0.0\", \"price\": \"$0.00\", \"version\": \"110\", \"packageName\": \"MaxPoker\\maxpoker.exe\", \"url\":\"www....\" },{ \"appSeq\": \"24\", \"appName\": \"테스트앱\", \"iconImage\": \"http://dev.appcatalog.example/data/img/www.test.com_icon.jpg\", \"point\": \"0.0\", \"price\": \"$0.00\", \"version\": \"1\", \"packageName\": \"com.belrenia.downloadtestapp\", \"url\":\"www....\"  },{ \"appSeq\": \"23\", \"appName\": \"Holdem Master\", \"iconImage\": \"http://dev.appcatalog.example/data/img/com.holdemmaster_icon.png\", \"point\": \"0.0\", \"price\": \"$0.00\", \"version\": \"2\", \"packageName\": \"com.unity.plugin.googleauth\", \"url\":\"www....\"  },{ \"appSeq\": \"14\", \"appName\": \"MaxPoker\", \"iconImage\": \"http://dev.appcatalog.example/data/img/com.maxpoker_icon.png\", \"point\": \"3.4\", \"price\": \"$0.00\", \"version\": \"123\", \"packageName\": \"com.pgmangames.maxpoker\", \"url\":\"www....\"  },{ \"appSeq\": \"16\", \"appName\": \"mBoardStore\", \"iconImage\": \"http://dev.appcatalog.example/data/img/com.mboardstore_icon.png\", \"point\": \"5.0\", \"price\": \"$0.00\", \"version\": \"112\", \"packageName\": \"com.pgmangames.boardstore\", \"url\":\"www....\" } ]}";
-
-            // Parses the fixed sample JSON instead of the list argument, so the result never
-            // depends on the input.
-            mApplist = JsonReader.Deserialize<JSONAppListArray>(test);
+            mApplist = JsonReader.Deserialize<JSONAppListArray>(list);
 
             return true;
         }

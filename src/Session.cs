@@ -234,10 +234,10 @@ namespace ZalreTix
             if (string.IsNullOrEmpty(access))
                 return;
 
-            string baseurl = "http://www...";
+            string baseurl = StoreUrl.WebLink;
             string token = "bearer " + access;
             string url = baseurl + "/account/logout.aspx";
-            
+            BelreNiaSDK.BelreNiaSDKHttp.Start("POST", url, token, null, false);
         }
 
         /// <summary>
