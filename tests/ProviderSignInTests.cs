@@ -149,6 +149,7 @@ namespace ZalreTix.Tests
 
             Assert.Equal(BelreNiaSDK.eSessionOpenType.SESSION_CONNECTED, p.Login());
             Assert.Equal("live-access", p.Token);
+            Assert.True(p.Result.Success);
             Assert.Empty(Application.OpenForms.OfType<Connection>());
         }
 

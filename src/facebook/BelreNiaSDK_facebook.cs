@@ -129,7 +129,7 @@ namespace ZalreTix.facebook
                 BelreNiaSDK.LogBox("Access token in ");
                 if (FBSession.CheckExpires() == true)
                 {
-                    BelreNiaSDK_Result result = new BelreNiaSDK_Result();
+                    BelreNiaSDK_Result result = new BelreNiaSDK_Result(true);
                     result.Code = 0;
                     result.returnMessage = String.Empty;
                     if (LoginEvent != null)
