@@ -287,7 +287,7 @@ namespace ZalreTix
                 IntPtr MainWindow = CurrentProcess.MainWindowHandle;
 
                 // Parent foreground window get focus.
-                SetWindowLong(new HandleRef(connect, connect.Handle), -8, CurrentProcess.Handle.ToInt32());
+                SetWindowLong(new HandleRef(connect, connect.Handle), -8, MainWindow.ToInt32());
 
                 connect.Show();
                 BrowserConnect = connect;

@@ -96,12 +96,12 @@ namespace ZalreTix
         }
 
         /// <summary>
-        /// The bound callback always receives false as its third argument here, whatever result is
-        /// passed in; the browser is closed afterwards even when no callback is bound.
+        /// The bound callback receives the arguments as given; the browser is closed afterwards
+        /// even when no callback is bound.
         /// </summary>
         public void InvokeResult(String code, bool keepLogin, bool result)
         {
-            if (RunResult != null ) RunResult(code, keepLogin, false);
+            if (RunResult != null ) RunResult(code, keepLogin, result);
             BelreNiaSDK.CloseBrowser();
         }
 
@@ -184,16 +184,19 @@ namespace ZalreTix
         }
 
         /// <summary>
-        /// Does nothing if the browser was never started or has already exited. The handle is read
-        /// before the process object is released, because MainWindowHandle cannot be read
-        /// afterwards.
+        /// Does nothing if the browser was never started; one that has already exited is only
+        /// released. The handle is read before the process object is released, because
+        /// MainWindowHandle cannot be read afterwards.
         /// </summary>
         public void CloseBrowser()
         {
-            if (BrowserProcess != null && !BrowserProcess.HasExited )
+            if (BrowserProcess != null)
             {
-                BrowserHandle = BrowserProcess.MainWindowHandle;
-                BrowserProcess.CloseMainWindow();
+                if (!BrowserProcess.HasExited)
+                {
+                    BrowserHandle = BrowserProcess.MainWindowHandle;
+                    BrowserProcess.CloseMainWindow();
+                }
                 BrowserProcess.Close();
                 BrowserProcess.Dispose();
                 BrowserProcess = null;
@@ -202,11 +205,11 @@ namespace ZalreTix
 
         /// <summary>
         /// Both calls use the process's current main window handle; if the browser has not created
-        /// its window yet, this handle is IntPtr.Zero.
+        /// its window yet, this handle is IntPtr.Zero. A browser that has exited is left alone.
         /// </summary>
         public void SetTopFocus()
         {
-            if( BrowserProcess != null )
+            if( BrowserProcess != null && !BrowserProcess.HasExited )
             {
                 BrowserHandle = BrowserProcess.MainWindowHandle;
 

@@ -442,6 +442,8 @@ namespace ZalreTix
             this.ClientSize = new Size(558, 654);
             this.Controls.Add(this.panelBase);
             this.FormBorderStyle = FormBorderStyle.FixedSingle;
+            // The form sees Escape first, whichever control has the focus.
+            this.KeyPreview = true;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.Name = "PurchaseForm";

@@ -43,8 +43,7 @@ namespace ZalreTix
 
         private bool setUrl(string type,string url,string header,string data)
         {
-            // Methods other than POST, GET and DELETE leave wreq unchanged, so the previous
-            // request object, or null, is sent.
+            // Methods other than POST, GET and DELETE are not sent; the handlers get a failure.
             type = type.ToUpper();
             if (type.Equals("POST"))
             {
@@ -64,10 +63,21 @@ namespace ZalreTix
                 {
                     byte[] Postarraydata = Encoding.UTF8.GetBytes(data);
                     wreq.ContentLength = Postarraydata.Length;
-                    PostDatasatream = wreq.GetRequestStream();
+                    try
+                    {
+                        PostDatasatream = wreq.GetRequestStream();
 
-                    PostDatasatream.Write(Postarraydata, 0, Postarraydata.Length);
-                    PostDatasatream.Close();
+                        PostDatasatream.Write(Postarraydata, 0, Postarraydata.Length);
+                        PostDatasatream.Close();
+                    }
+                    catch (WebException webExcp)
+                    {
+                        // An unreachable server fails here, before any response: a network failure.
+                        BelreNiaSDK.LogBox(webExcp.Message);
+                        if (RequestHandler != null)
+                            RequestHandler(webExcp.Message, new BelreNiaSDK_Result());
+                        return false;
+                    }
                 }
 
             }
@@ -100,6 +110,12 @@ namespace ZalreTix
                 wreq = (HttpWebRequest)WebRequest.Create(resuri.Uri);
                 wreq.Method = type;
                 wreq.ContentType = "application/x-www-form-urlencoded";
+            }
+            else
+            {
+                if (RequestHandler != null)
+                    RequestHandler("unsupported method " + type, new BelreNiaSDK_Result());
+                return false;
             }
 
             BelreNiaSDK_Result r = new BelreNiaSDK_Result();
@@ -153,13 +169,14 @@ namespace ZalreTix
                 return false;
             }
 
+            r.Success = true;
+            r.Code = (int)wresp.StatusCode;
+            // Closing hands the connection back, whether or not a handler waits for the answer;
+            // without it a host's connections run out.
+            string answer = readerPost.ReadToEnd();
+            wresp.Close();
             if(RequestHandler != null)
             {
-                r.Success = true;
-                r.Code = (int)wresp.StatusCode;
-                // Closing hands the connection back; without it a host's connections run out.
-                string answer = readerPost.ReadToEnd();
-                wresp.Close();
                 result = RequestHandler(answer, r);
             } 
             return result;

@@ -164,7 +164,7 @@ namespace ZalreTix
             {
                 //login fail
                 result.Code = (int)StateCode.eStateCdoe.ERROR_CODE_LOGIN_SESSION_ERROR;
-                result.returnMessage = StateCode.getStateCodeString(StateCode.eType.login, StateCode.eStateCdoe.ERROR_CODE_LOGIN_INVALID_TOKEN);
+                result.returnMessage = StateCode.getStateCodeString(StateCode.eType.login, StateCode.eStateCdoe.ERROR_CODE_LOGIN_SESSION_ERROR);
                 if (s != null)
                     s(string.Empty, result);
                 return false;
@@ -318,8 +318,8 @@ namespace ZalreTix
                         if (s != null)
                         {
                             BelreNiaSDK_Result resultMesage = new BelreNiaSDK_Result();
-                            // Only the cancel reason and two numeric codes get a specific code;
-                            // any other reason is reported with the default result.
+                            // The cancel reason and two numeric codes get a specific code; any other
+                            // number is reported as itself, any other reason as unknown.
                             if (errorCode.Equals("LOGIN_USER_CANCEL"))
                             {
                                 resultMesage.Code = (int)StateCode.eStateCdoe.LOGIN_USER_CANCEL;
@@ -340,10 +340,17 @@ namespace ZalreTix
                                         resultMesage.Code = iCode;
                                         resultMesage.returnMessage = StateCode.getStateCodeString(StateCode.eType.login, StateCode.eStateCdoe.ERROR_CODE_LOGIN_CONNECTED) + " " + errorCode;
                                     }
+                                    else
+                                    {
+                                        resultMesage.Code = iCode;
+                                        resultMesage.returnMessage = StateCode.getStateCodeString(StateCode.eType.login, (StateCode.eStateCdoe)iCode) + " " + errorCode;
+                                    }
                                 }
                                 catch (Exception ex)
                                 {
                                     string msg = ex.Message;
+                                    resultMesage.Code = (int)StateCode.eStateCdoe.ERROR_CODE_LOGIN_CONNECTED_UNKNOWN;
+                                    resultMesage.returnMessage = StateCode.getStateCodeString(StateCode.eType.login, StateCode.eStateCdoe.ERROR_CODE_LOGIN_CONNECTED_UNKNOWN) + " " + errorCode;
                                 }
                                
                             }                            

@@ -205,6 +205,22 @@ namespace ZalreTix.Tests
             Assert.False(File.Exists(p.Path));
         }
 
+        [Theory]
+        [InlineData("facebook")]
+        [InlineData("google")]
+        public void BrowserError_GivesItsCodeOrUnknown(string name)
+        {
+            Provider p = Make(name);
+
+            Assert.False(p.AppLogin("[\"error\",\"-9\"]", true, false));
+            Assert.Equal((int)StateCode.eStateCdoe.ERROR_CODE_BROWSER_NOT_FOUND, p.Result.Code);
+            Assert.Equal("ERROR_BROWSER_NOT_FOUND -9", p.Result.returnMessage);
+
+            Assert.False(p.AppLogin("[\"error\",\"access_denied\"]", true, false));
+            Assert.Equal((int)StateCode.eStateCdoe.ERROR_CODE_LOGIN_CONNECTED_UNKNOWN, p.Result.Code);
+            Assert.Equal("ERROR_CODE_LOGIN_CONNECTED_UNKNOWN access_denied", p.Result.returnMessage);
+        }
+
         [Fact]
         public void Scopes_JoinPerProviderFallBackToDefaultsAndEmptyAfterUse()
         {

@@ -139,6 +139,7 @@ namespace ZalreTix.Tests
 
             Assert.Equal(string.Empty, token);
             Assert.False(result.Success);
+            Assert.Equal((int)StateCode.eStateCdoe.ERROR_CODE_BROWSER_NOT_FOUND, result.Code);
             Assert.Empty(Application.OpenForms.OfType<Connection>());
         }
 
@@ -158,7 +159,7 @@ namespace ZalreTix.Tests
 
         [Theory]
         [InlineData("exit", (int)StateCode.eStateCdoe.LOGIN_USER_CANCEL)]
-        [InlineData("//:<errorCode:-3001&|&1>://", -999)]
+        [InlineData("//:<errorCode:-3001&|&1>://", (int)StateCode.eStateCdoe.ERROR_CODE_LOGIN_CONNECTED_UNKNOWN)]
         [InlineData("not an answer", (int)StateCode.eStateCdoe.ERROR_CODE_LOGIN_INVALID_TOKEN)]
         public void BrowserAnswer_OtherAnswersFailAndCloseTheBar(string answer, int code)
         {
@@ -171,6 +172,36 @@ namespace ZalreTix.Tests
             Assert.Equal(code, result.Code);
             Assert.True(bar.IsDisposed);
             Assert.False(BelreNiaSDK.BelreNiaSesssion.IsSessionConnected());
+        }
+
+        [Theory]
+        [InlineData("POST", "https://auth.pritanor.example:9/oauth2/token")]
+        [InlineData("PUT", "https://auth.pritanor.example/oauth2/token")]
+        public void Request_ThatCannotBeSent_ReachesTheHandlerAsAFailure(string method, string url)
+        {
+            SDKHttp http = new SDKHttp();
+            BelreNiaSDK_Result failure = null;
+            http.RequestHandler += (req, r) => { failure = r; return true; };
+
+            http.Start(method, url, null, "grant_type=authorization_code&code=code-1", true);
+
+            Assert.False(failure.Success);
+            Assert.Equal((int)StateCode.eStateCdoe.ERROR_CODE_NETWORK_DISCONNECT, failure.Code);
+        }
+
+        [Fact]
+        public void Request_AnswersNobodyWaitsFor_GiveTheirConnectionBack()
+        {
+            SDKHttp http = new SDKHttp();
+            string answer = null;
+            http.Start("GET", "https://res.pritanor.example:446/user/", null, null, true);
+            http.Start("GET", "https://res.pritanor.example:446/user/", null, null, true);
+            http.RequestHandler += (req, r) => { answer = req; return true; };
+
+            http.Start("GET", "https://res.pritanor.example:446/user/", null, null);
+
+            Sdk.WaitFor(() => answer != null);
+            Assert.Equal("{\"returnCode\":\"-504\"}", answer);
         }
 
         [Fact]

@@ -198,8 +198,8 @@ namespace ZalreTix.facebook
                         }
                         else
                         {
-                            // A non-numeric or unlisted error code leaves resultFail at its
-                            // defaults, yet the event is still raised.
+                            // An unlisted code is reported by its number, a non-numeric one as
+                            // unknown; both keep the browser's reason in the message.
                             try
                             {
                                 int ErrCode = Convert.ToInt32(strLoginResult);
@@ -221,11 +221,20 @@ namespace ZalreTix.facebook
                                             StateCode.eStateCdoe.ERROR_CODE_LOGIN_CONNECTED)
                                             + " " + strLoginResult;
                                         break;
+                                    default:
+                                        resultFail.Code = ErrCode;
+                                        resultFail.returnMessage = StateCode.getStateCodeString(
+                                            StateCode.eType.login, CodeIndex) + " " + strLoginResult;
+                                        break;
                                 }
                             }
                             catch (Exception ex)
                             {
                                 string err = ex.Message;
+                                resultFail.Code = (int)StateCode.eStateCdoe.ERROR_CODE_LOGIN_CONNECTED_UNKNOWN;
+                                resultFail.returnMessage = StateCode.getStateCodeString(
+                                    StateCode.eType.login,
+                                    StateCode.eStateCdoe.ERROR_CODE_LOGIN_CONNECTED_UNKNOWN) + " " + strLoginResult;
                             }
                         }
 

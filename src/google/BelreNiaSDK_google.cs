@@ -192,8 +192,8 @@ namespace ZalreTix.google
                             }
                             else
                             {
-                                // A reason that is not a number, or a number not matched below,
-                                // leaves resultm at its defaults, and it is still sent.
+                                // A number not matched below is reported as itself, a reason that is
+                                // not a number as unknown; both keep the reason in the message.
                                 try
                                 {
                                     int errorid = Convert.ToInt32(strerror);
@@ -211,10 +211,16 @@ namespace ZalreTix.google
                                             resultm.returnMessage = StateCode.getStateCodeString(StateCode.eType.login, StateCode.eStateCdoe.ERROR_CODE_LOGIN_CONNECTED) + " " + strerror;
 
                                             break;
+                                        default:
+                                            resultm.Code = errorid;
+                                            resultm.returnMessage = StateCode.getStateCodeString(StateCode.eType.login, errorcode) + " " + strerror;
+                                            break;
                                     }
                                 }
                                 catch (Exception)
                                 {
+                                    resultm.Code = (int)StateCode.eStateCdoe.ERROR_CODE_LOGIN_CONNECTED_UNKNOWN;
+                                    resultm.returnMessage = StateCode.getStateCodeString(StateCode.eType.login, StateCode.eStateCdoe.ERROR_CODE_LOGIN_CONNECTED_UNKNOWN) + " " + strerror;
                                 }
                             }
                             LoginEvent(string.Empty, resultm);

@@ -75,15 +75,12 @@ namespace ZalreTix.kakao
 
         /// <summary>
         /// Wraps the authorize URL, escaped, as the continue parameter of the account login page.
-        /// Scopes are not sent here but are cleared anyway, which also empties the list GetUserInfo
-        /// reads.
+        /// Scopes are not sent here: they stay for GetUserInfo's property filter.
         /// </summary>
         public string RequestOauth()
         {
             string request = "https://kauth.kakao.com/oauth/authorize?" + "&response_type=code" + "&client_id=" + kakao_Client_Id + "&redirect_uri=" + Redirect_uri;
             string accountsRequest = "https://accounts.kakao.com/weblogin/main_captcha?continue=" + System.Uri.EscapeDataString(request);
-        
-            scopes.Clear();
 
             return accountsRequest;
         }
@@ -183,10 +180,16 @@ namespace ZalreTix.kakao
                                             resultm.returnMessage = StateCode.getStateCodeString(StateCode.eType.login, StateCode.eStateCdoe.ERROR_CODE_LOGIN_CONNECTED) + " " + strerror;
 
                                             break;
+                                        default:
+                                            resultm.Code = errorid;
+                                            resultm.returnMessage = StateCode.getStateCodeString(StateCode.eType.login, errorcode) + " " + strerror;
+                                            break;
                                     }
                                 }
                                 catch (Exception)
                                 {
+                                    resultm.Code = (int)StateCode.eStateCdoe.ERROR_CODE_LOGIN_CONNECTED_UNKNOWN;
+                                    resultm.returnMessage = StateCode.getStateCodeString(StateCode.eType.login, StateCode.eStateCdoe.ERROR_CODE_LOGIN_CONNECTED_UNKNOWN) + " " + strerror;
                                 }
                             }
 
