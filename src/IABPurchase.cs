@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Threading;
 
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
@@ -11,7 +10,6 @@ namespace ZalreTix
     public class IABPurchase
     {
         public delegate bool PurchaseRequest(string json, BelreNiaSDK_Result result);
-        private PurchaseRequest q;
 
         [DllImport("user32.dll", SetLastError = true)]
         private static extern int GetWindowLong(IntPtr hWnd, int nIndex);
@@ -28,13 +26,7 @@ namespace ZalreTix
 
         public PurchaseForm mPurchaseBox = null;
 
-        public event PurchaseRequest RequestHandler
-        {
-            // Lock-free subscribe: retries the combine until no other thread has swapped the
-            // delegate in between, so concurrent adds are never lost.
-            add { PurchaseRequest p = q; PurchaseRequest x; do { x = p; PurchaseRequest y = (PurchaseRequest)Delegate.Combine(x, value); p = Interlocked.CompareExchange(ref q, y, x); } while (p != x); }
-            remove { PurchaseRequest p = q; PurchaseRequest x; do { x = p; PurchaseRequest y = (PurchaseRequest)Delegate.Remove(x, value); p = Interlocked.CompareExchange(ref q, y, x); } while (p != x); }
-        }
+        public event PurchaseRequest RequestHandler;
 
         /// <summary>
         /// Spends the points on the server; returns false without sending anything when there is no
@@ -95,8 +87,8 @@ namespace ZalreTix
             {
                 result.Code = (int)StateCode.eStateCdoe.ERROR_CODE_PURCHAES_TOKEN_ERROR;
                 result.returnMessage = StateCode.getStateCodeString(StateCode.eType.usePoint, StateCode.eStateCdoe.ERROR_CODE_PURCHAES_TOKEN_ERROR);
-                if (q != null)
-                    q(string.Empty, result);
+                if (RequestHandler != null)
+                    RequestHandler(string.Empty, result);
                 return false;
             }
 
@@ -106,8 +98,8 @@ namespace ZalreTix
             {
                 BelreNiaSDK.BelreNiaUserInfo.mUserInfo.cash = purchase.point;
             }
-            if (q != null)
-                q(req, result);
+            if (RequestHandler != null)
+                RequestHandler(req, result);
             return true;
         }
 
@@ -129,9 +121,9 @@ namespace ZalreTix
                 BelreNiaSDK_Result result = new BelreNiaSDK_Result();
                 result.Code = (int)StateCode.eStateCdoe.ERROR_CODE_PURCHASE_DIALOG_OPEN_ALREADY;
                 result.returnMessage = "Purchase Dialog open alreay";
-                // q is invoked without a null check here and in the other rejections below, so a
-                // handler must be subscribed before calling.
-                q(string.Empty, result);
+                // RequestHandler is invoked without a null check here and in the other rejections
+                // below, so a handler must be subscribed before calling.
+                RequestHandler(string.Empty, result);
 
                 // The form lives on its own UI thread, so bringing it forward is marshalled
                 // through BeginInvoke.
@@ -147,7 +139,7 @@ namespace ZalreTix
                 BelreNiaSDK_Result result = new BelreNiaSDK_Result();
                 result.Code = (int)StateCode.eStateCdoe.ERROR_CODE_PURCHAES_WRONG_ORDERID;
                 result.returnMessage = BelreNiaSDK_Help.BELRENIA_ERROR_PURCHASE_ORDER_WORNG;
-                q(string.Empty, result);
+                RequestHandler(string.Empty, result);
                 Release();
                 return false;
             }
@@ -159,7 +151,7 @@ namespace ZalreTix
                 BelreNiaSDK_Result result = new BelreNiaSDK_Result();
                 result.Code = (int)StateCode.eStateCdoe.ERROR_CODE_PURCHAES_WRONG_POINT;
                 result.returnMessage = BelreNiaSDK_Help.BELRENIA_ERROR_PURCHASE_POINT_WORNG;
-                q(string.Empty, result);
+                RequestHandler(string.Empty, result);
                 Release();
                 return false;
             }
@@ -225,8 +217,8 @@ namespace ZalreTix
                 BelreNiaSDK_Result resultMessage = new BelreNiaSDK_Result();
                 resultMessage.Code = (int)StateCode.eStateCdoe.ERROR_CODE_IAB_PURCHASE_CANCEL;
                 resultMessage.returnMessage = StateCode.getStateCodeString(StateCode.eType.usePoint, StateCode.eStateCdoe.ERROR_CODE_IAB_PURCHASE_CANCEL);
-                if (q != null)
-                    q(string.Empty, resultMessage);
+                if (RequestHandler != null)
+                    RequestHandler(string.Empty, resultMessage);
             }
 
             // The order is cleared after every dialog, so each purchase needs a fresh
@@ -251,8 +243,8 @@ namespace ZalreTix
             if (json == string.Empty)
             {
                 Release();
-                if (q != null)
-                    q(string.Empty, result);
+                if (RequestHandler != null)
+                    RequestHandler(string.Empty, result);
                 return;
             }
 
@@ -268,7 +260,7 @@ namespace ZalreTix
             BelreNiaSDK.BelreNiaSesssion.releaseSessionResult(new Session.SessionResult(IAB_Init_Login));
             if (!resultMesage.Success)
             {
-                q(string.Empty, resultMesage);
+                RequestHandler(string.Empty, resultMesage);
                 return;
             }
             else

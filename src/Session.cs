@@ -7,7 +7,6 @@ using System.Windows.Forms;
 
 using System.IO;
 
-using System.Threading;
 using System.Web;
 
 
@@ -33,12 +32,7 @@ namespace ZalreTix
         private long mExpires = 0;
 
         public delegate void SessionResult(string result, BelreNiaSDK_Result resultMesage);
-        private SessionResult s;
-        public event SessionResult SessionEvent
-        {
-            add { SessionResult p = s; SessionResult x; do { x = p; SessionResult y = (SessionResult)Delegate.Combine(x, value); p = Interlocked.CompareExchange(ref s, y, x); } while (p != x); }
-            remove { SessionResult p = s; SessionResult x; do { x = p; SessionResult y = (SessionResult)Delegate.Remove(x, value); p = Interlocked.CompareExchange(ref s, y, x); } while (p != x); }
-        }
+        public event SessionResult SessionEvent;
 
         private Dictionary<string, string> session = new Dictionary<string, string>();
 
@@ -79,9 +73,9 @@ namespace ZalreTix
 
         public void releaseSessionResult(SessionResult resultDoWork)
         {
-            // Checks s rather than the argument; removing a handler that was never added leaves s
-            // unchanged.
-            if (s != null)
+            // Checks the event rather than the argument; removing a handler that was never added
+            // leaves it unchanged.
+            if (SessionEvent != null)
                 SessionEvent -= resultDoWork;
         }
 
@@ -154,8 +148,8 @@ namespace ZalreTix
                 //login fail
                 result.Code = (int)StateCode.eStateCdoe.ERROR_CODE_LOGIN_SESSION_ERROR;
                 result.returnMessage = StateCode.getStateCodeString(StateCode.eType.login, StateCode.eStateCdoe.ERROR_CODE_LOGIN_SESSION_ERROR);
-                if (s != null)
-                    s(string.Empty, result);
+                if (SessionEvent != null)
+                    SessionEvent(string.Empty, result);
                 return false;
             }
 
@@ -165,8 +159,8 @@ namespace ZalreTix
                 //login fail
                 result.Code = (int)StateCode.eStateCdoe.ERROR_CODE_LOGIN_SESSION_ERROR;
                 result.returnMessage = StateCode.getStateCodeString(StateCode.eType.login, StateCode.eStateCdoe.ERROR_CODE_LOGIN_SESSION_ERROR);
-                if (s != null)
-                    s(string.Empty, result);
+                if (SessionEvent != null)
+                    SessionEvent(string.Empty, result);
                 return false;
             }
 
@@ -182,8 +176,8 @@ namespace ZalreTix
             //OAuth Save
             SetOAuthInfo(authResult.access_token, authResult.refresh_token, mExpires.ToString()); 
 
-            if (s != null)
-                s(authResult.access_token, result);
+            if (SessionEvent != null)
+                SessionEvent(authResult.access_token, result);
 
             return true;
         }
@@ -268,10 +262,10 @@ namespace ZalreTix
                 else
                 {
                     BelreNiaSDK.LogBox("run session event...............");
-                    if (s != null)
+                    if (SessionEvent != null)
                     {
                         BelreNiaSDK_Result result = new BelreNiaSDK_Result(true, 0, string.Empty);
-                        s(access, result);
+                        SessionEvent(access, result);
                     }
                 }
                 return BelreNiaSDK.eSessionOpenType.SESSION_CONNECTED;
@@ -301,12 +295,12 @@ namespace ZalreTix
                     if (arrAuthCode == null || arrAuthCode.Length != 2)
                     {
                         BelreNiaSDK.LogBox("AppLogin fail : " + authCode);
-                        if (s != null)
+                        if (SessionEvent != null)
                         {
                             BelreNiaSDK_Result resultMesage = new BelreNiaSDK_Result();
                             resultMesage.Code = (int)StateCode.eStateCdoe.ERROR_CODE_LOGIN_INVALID_TOKEN;
                             resultMesage.returnMessage = StateCode.getStateCodeString(StateCode.eType.login, StateCode.eStateCdoe.ERROR_CODE_LOGIN_INVALID_TOKEN);
-                            s(string.Empty, resultMesage);
+                            SessionEvent(string.Empty, resultMesage);
                         }
                         mKeepLogin = false;
                         return false;
@@ -315,7 +309,7 @@ namespace ZalreTix
                     if (arrAuthCode[0].Equals("error"))
                     {
                         string errorCode = arrAuthCode[1];
-                        if (s != null)
+                        if (SessionEvent != null)
                         {
                             BelreNiaSDK_Result resultMesage = new BelreNiaSDK_Result();
                             // The cancel reason and two numeric codes get a specific code; any other
@@ -355,7 +349,7 @@ namespace ZalreTix
                                
                             }                            
 
-                            s(string.Empty, resultMesage);
+                            SessionEvent(string.Empty, resultMesage);
                         }
                         mKeepLogin = false;
                         return false;
@@ -392,8 +386,8 @@ namespace ZalreTix
                             resultMesage.Success = false;
                             resultMesage.Code = nErrorcode;
                             resultMesage.returnMessage = StateCode.getStateCodeString(StateCode.eType.login, (StateCode.eStateCdoe)nErrorcode);
-                            if (s != null)
-                                s(string.Empty, resultMesage);
+                            if (SessionEvent != null)
+                                SessionEvent(string.Empty, resultMesage);
                             mKeepLogin = false;
                             return false;
                         }
@@ -406,12 +400,12 @@ namespace ZalreTix
                 catch (Exception ex)
                 {
                     BelreNiaSDK.LogBox("AuthCode Error : " + "json null");
-                    if (s != null)
+                    if (SessionEvent != null)
                     {
                         BelreNiaSDK_Result resultMesage = new BelreNiaSDK_Result();
                         resultMesage.Code = (int)StateCode.eStateCdoe.ERROR_CODE_LOGIN_CONNECTED_UNKNOWN;
                         resultMesage.returnMessage = StateCode.getStateCodeString(StateCode.eType.login, StateCode.eStateCdoe.ERROR_CODE_LOGIN_CONNECTED_UNKNOWN) + " " + ex.Message;
-                        s(string.Empty, resultMesage);
+                        SessionEvent(string.Empty, resultMesage);
                     }
                     mKeepLogin = false;
                     return false;
@@ -426,12 +420,12 @@ namespace ZalreTix
                 {
                     MessageBox.Show("Refresh fail");
                     BelreNiaSDK.LogBox("Refresh fail...");
-                    if (s != null)
+                    if (SessionEvent != null)
                     {
                         BelreNiaSDK_Result resultMesage = new BelreNiaSDK_Result();
                         resultMesage.Code = (int)StateCode.eStateCdoe.ERROR_CODE_LOGIN_EXPIRED_TOKEN;
                         resultMesage.returnMessage = StateCode.getStateCodeString(StateCode.eType.login, StateCode.eStateCdoe.ERROR_CODE_LOGIN_EXPIRED_TOKEN);
-                        s(string.Empty, resultMesage);
+                        SessionEvent(string.Empty, resultMesage);
                     }
                     mKeepLogin = false;
                     return false;

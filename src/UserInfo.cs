@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 
 using JsonFx.Json;
 
@@ -16,12 +15,7 @@ namespace ZalreTix
         public delegate void UserInfoResult(string json, BelreNiaSDK_Result result);
         public delegate void PromotionTypeResult(int userType, BelreNiaSDK_Result result);
 
-        private UserInfoResult u;
-        public event UserInfoResult UserInfoEvent
-        {
-            add { UserInfoResult p = u; UserInfoResult x; do { x = p; UserInfoResult y = (UserInfoResult)Delegate.Combine(x, value); p = Interlocked.CompareExchange(ref u, y, x); } while (p != x); }
-            remove { UserInfoResult p = u; UserInfoResult x; do { x = p; UserInfoResult y = (UserInfoResult)Delegate.Remove(x, value); p = Interlocked.CompareExchange(ref u, y, x); } while (p != x); }
-        }
+        public event UserInfoResult UserInfoEvent;
 
         private PromotionTypeResult promotionResult;
 
@@ -33,7 +27,7 @@ namespace ZalreTix
 
         public void releaseUserInfoResult(UserInfoResult resultDoWork)
         {
-            if (u != null)
+            if (UserInfoEvent != null)
                 UserInfoEvent -= resultDoWork;
         }
 
@@ -49,8 +43,8 @@ namespace ZalreTix
                 BelreNiaSDK_Result result = new BelreNiaSDK_Result();
                 result.Code = (int)StateCode.eStateCdoe.ERROR_CODE_USER_INFO_TOKEN_ERROR;
                 result.returnMessage = BelreNiaSDK_Help.BELRENIA_ERROR_AUTH_TOKEN;
-                if (u != null)
-                    u(string.Empty, result);
+                if (UserInfoEvent != null)
+                    UserInfoEvent(string.Empty, result);
                 return;
             }
 
@@ -68,8 +62,8 @@ namespace ZalreTix
             {
                 result.Code = (int)StateCode.eStateCdoe.ERROR_CODE_USER_INFO_ERROR;
                 result.returnMessage = BelreNiaSDK_Help.BELRENIA_ERROR_USERINFO_TOKEN;
-                if (u != null)
-                    u(string.Empty, result);
+                if (UserInfoEvent != null)
+                    UserInfoEvent(string.Empty, result);
                 return false;
             }
 
@@ -78,8 +72,8 @@ namespace ZalreTix
                 int code = Convert.ToInt32(info.returnCode);
                 result.Code = code;
                 result.returnMessage = StateCode.getStateCodeString(StateCode.eType.userInfo, (StateCode.eStateCdoe)code);
-                if (u != null)
-                    u(string.Empty, result);
+                if (UserInfoEvent != null)
+                    UserInfoEvent(string.Empty, result);
                 return false;
             }
 
@@ -91,8 +85,8 @@ namespace ZalreTix
             mUserInfo.cashBack = Convert.ToInt32(info.cashBack);
             mUserInfo.Developer = (info.testerFlag == "1");
 
-            if (u != null)
-                u(req, result);
+            if (UserInfoEvent != null)
+                UserInfoEvent(req, result);
             return true;
         }
 
