@@ -4,13 +4,13 @@ using System;
 namespace ZalreTix
 {
     /// <summary>
-    /// Result of one SDK call. Code starts at -999, which equals ERROR_CODE_NETWORK_DISCONNECT,
-    /// until a real code is set.
+    /// Result of one SDK call. Code starts at ERROR_CODE_NETWORK_DISCONNECT until a real code is
+    /// set.
     /// </summary>
     public class BelreNiaSDK_Result
     {
         public bool Success;
-        public int Code = -999;
+        public int Code = (int)StateCode.eStateCdoe.ERROR_CODE_NETWORK_DISCONNECT;
         public String returnMessage = String.Empty;
 
         public BelreNiaSDK_Result(){
@@ -34,7 +34,7 @@ namespace ZalreTix
         public void Clear()
         {
             Success = false;
-            Code = -999;
+            Code = (int)StateCode.eStateCdoe.ERROR_CODE_NETWORK_DISCONNECT;
             returnMessage = String.Empty;
         }
     }

@@ -125,7 +125,7 @@ namespace ZalreTix
     }
         protected override void WndProc(ref Message wMessage)
         {
-            if (wMessage.Msg == 74)
+            if (wMessage.Msg == MessageSender.Win32API.WM_COPYDATA)
             {
                 MessageSender.Win32API.COPYDATASTRUCT cdsrx = (MessageSender.Win32API.COPYDATASTRUCT)Marshal.PtrToStructure(wMessage.LParam, typeof(MessageSender.Win32API.COPYDATASTRUCT));
                 if (cdsrx.lpData.Length > 0)

@@ -169,7 +169,7 @@ namespace ZalreTix.facebook
                     if (LoginEvent != null)
                     {
                         BelreNiaSDK_Result resultFail = new BelreNiaSDK_Result();
-                        resultFail.Code = -11;
+                        resultFail.Code = (int)StateCode.eStateCdoe.ERROR_CODE_LOGIN_INVALID_TOKEN;
                         resultFail.returnMessage = StateCode.getStateCodeString(
                               StateCode.eType.login,
                               StateCode.eStateCdoe.ERROR_CODE_LOGIN_INVALID_TOKEN);
@@ -191,7 +191,7 @@ namespace ZalreTix.facebook
                         BelreNiaSDK_Result resultFail = new BelreNiaSDK_Result();
                         if (strLoginResult.Equals("LOGIN_USER_CANCEL"))
                         {
-                            resultFail.Code = 11;
+                            resultFail.Code = (int)StateCode.eStateCdoe.LOGIN_USER_CANCEL;
                             resultFail.returnMessage = StateCode.getStateCodeString(
                                 StateCode.eType.login,
                                 StateCode.eStateCdoe.LOGIN_USER_CANCEL);
@@ -276,7 +276,7 @@ namespace ZalreTix.facebook
                 if (LoginEvent != null)
                 {
                     BelreNiaSDK_Result resultFail = new BelreNiaSDK_Result();
-                    resultFail.Code = -2;
+                    resultFail.Code = (int)StateCode.eStateCdoe.ERROR_CODE_LOGIN_CONNECTED_UNKNOWN;
                     resultFail.returnMessage = StateCode.getStateCodeString(
                            StateCode.eType.login,
                           StateCode.eStateCdoe.ERROR_CODE_LOGIN_CONNECTED_UNKNOWN)

@@ -170,7 +170,7 @@ namespace ZalreTix.google
                         if (LoginEvent != null)
                         {
                             BelreNiaSDK_Result resultm = new BelreNiaSDK_Result();
-                            resultm.Code = -11;
+                            resultm.Code = (int)StateCode.eStateCdoe.ERROR_CODE_LOGIN_INVALID_TOKEN;
                             resultm.returnMessage = StateCode.getStateCodeString(StateCode.eType.login, StateCode.eStateCdoe.ERROR_CODE_LOGIN_INVALID_TOKEN);
                                 
                             LoginEvent(string.Empty, resultm);
@@ -187,7 +187,7 @@ namespace ZalreTix.google
                             BelreNiaSDK_Result resultm = new BelreNiaSDK_Result();
                             if (strerror.Equals("LOGIN_USER_CANCEL"))
                             {
-                                resultm.Code = 11;
+                                resultm.Code = (int)StateCode.eStateCdoe.LOGIN_USER_CANCEL;
                                 resultm.returnMessage = StateCode.getStateCodeString(StateCode.eType.login, StateCode.eStateCdoe.LOGIN_USER_CANCEL);
                             }
                             else
@@ -249,7 +249,7 @@ namespace ZalreTix.google
                     if (LoginEvent != null)
                     {
                         BelreNiaSDK_Result resultm = new BelreNiaSDK_Result();
-                        resultm.Code = -2;
+                        resultm.Code = (int)StateCode.eStateCdoe.ERROR_CODE_LOGIN_CONNECTED_UNKNOWN;
                         resultm.returnMessage = StateCode.getStateCodeString(StateCode.eType.login, StateCode.eStateCdoe.ERROR_CODE_LOGIN_CONNECTED_UNKNOWN) + " " + ee.Message;
                         LoginEvent(string.Empty, resultm);
                     }

@@ -141,7 +141,7 @@ namespace ZalreTix.kakao
                         if (LoginEvent != null)
                         {
                             BelreNiaSDK_Result resultm = new BelreNiaSDK_Result();
-                            resultm.Code = -11;
+                            resultm.Code = (int)StateCode.eStateCdoe.ERROR_CODE_LOGIN_INVALID_TOKEN;
                             resultm.returnMessage = StateCode.getStateCodeString(StateCode.eType.login, StateCode.eStateCdoe.ERROR_CODE_LOGIN_INVALID_TOKEN);
 
                             LoginEvent(string.Empty, resultm);
@@ -159,7 +159,7 @@ namespace ZalreTix.kakao
                             BelreNiaSDK_Result resultm = new BelreNiaSDK_Result();
                             if (strerror.Equals("LOGIN_USER_CANCEL"))
                             {
-                                resultm.Code = 11;
+                                resultm.Code = (int)StateCode.eStateCdoe.LOGIN_USER_CANCEL;
                                 resultm.returnMessage = StateCode.getStateCodeString(StateCode.eType.login, StateCode.eStateCdoe.LOGIN_USER_CANCEL);
                             }
                             else
@@ -219,7 +219,7 @@ namespace ZalreTix.kakao
                     if (LoginEvent != null)
                     {
                         BelreNiaSDK_Result resultm = new BelreNiaSDK_Result();
-                        resultm.Code = -2;
+                        resultm.Code = (int)StateCode.eStateCdoe.ERROR_CODE_LOGIN_CONNECTED_UNKNOWN;
                         resultm.returnMessage = StateCode.getStateCodeString(StateCode.eType.login, StateCode.eStateCdoe.ERROR_CODE_LOGIN_CONNECTED_UNKNOWN) + " " + ee.Message;
                         LoginEvent(string.Empty, resultm);
                     }
