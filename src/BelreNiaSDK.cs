@@ -266,10 +266,9 @@ namespace ZalreTix
             if (!File.Exists(browserPath))
             {
                 LogBox("Not Found Borwser");
-                BelreNiaSDK_CEF.delResultCode cb = new BelreNiaSDK_CEF.delResultCode(method);
                 // The failure goes to the callback as a JSON-like array, for example
                 // ["error","N"], where N is the numeric ERR_NOT_FOUND_BROWSER value.
-                cb("[\"error\",\"" + (int)BelreNiaSDK_CEF.eErrType.ERR_NOT_FOUND_BROWSER + "\"]", false, false);
+                method("[\"error\",\"" + (int)BelreNiaSDK_CEF.eErrType.ERR_NOT_FOUND_BROWSER + "\"]", false, false);
                 return;
             }
 
@@ -325,22 +324,21 @@ namespace ZalreTix
                 StreamReader r_OTk = null;
                 try
                 {
-                    AES256Cipher aos256 = new AES256Cipher();
+                    AES256Cipher aes256 = new AES256Cipher();
                     r_OTk = new StreamReader(filePath, System.Text.Encoding.ASCII);
                     // Peek returns -1 at end of file, and reading stops there. The first line that
                     // fails to decrypt ends the loop, and the lines read so far are still
                     // returned.
                     while (r_OTk.Peek() > 0)
                     {
-                        string line = aos256.AES_decrypt(r_OTk.ReadLine(), keycode);
+                        string line = aes256.AES_decrypt(r_OTk.ReadLine(), keycode);
                         tmplist.Add(line);
                     }
                     r_OTk.Close();
                 }
                 catch (Exception e)
                 {
-                    string errortxt = e.Message;
-                    LogBox(filePath + " : " + errortxt);
+                    LogBox(filePath + " : " + e.Message);
                     if (r_OTk != null)
                         r_OTk.Close();
                 }
@@ -355,21 +353,20 @@ namespace ZalreTix
             StreamWriter stream_Otk = null;
             try
             {
-                AES256Cipher aos256 = new AES256Cipher();
+                AES256Cipher aes256 = new AES256Cipher();
                 // Overwrites the file. Each entry becomes one encrypted ASCII line, matching what
                 // OpenOTK reads back line by line.
                 stream_Otk = new StreamWriter(filePath, false, System.Text.Encoding.ASCII);
                 foreach (var aa in argement)
                 {
-                    string line = aos256.AES_encrypt(aa, keycode);
+                    string line = aes256.AES_encrypt(aa, keycode);
                     stream_Otk.WriteLine(line);
                 }
                 stream_Otk.Close();
             }
             catch (Exception e)
             {
-                string errortxt = e.Message;
-                LogBox(filePath + " : " + errortxt);
+                LogBox(filePath + " : " + e.Message);
                 if (stream_Otk != null)
                     stream_Otk.Close();
                 return false;
@@ -387,8 +384,7 @@ namespace ZalreTix
                 }
                 catch (Exception e)
                 {
-                    string errortxt = e.Message;
-                    LogBox(filePath + " : " + errortxt);
+                    LogBox(filePath + " : " + e.Message);
                     return false;
                 }
             }

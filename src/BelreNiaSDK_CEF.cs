@@ -79,7 +79,7 @@ namespace ZalreTix
         /// Set only by the OpenBrowser overload that takes a handle; while empty, no parent tag is
         /// sent.
         /// </summary>
-        String SendCurrentProcessID = String.Empty;
+        String ParentWindowHandle = String.Empty;
         public delResultCode RunResult;
 
         public static IntPtr GetWindowHandle()
@@ -113,7 +113,7 @@ namespace ZalreTix
         {   
             // ToInt32 throws OverflowException on a 64-bit process if the handle does not fit in
             // 32 bits.
-            SendCurrentProcessID = Handle.ToInt32().ToString();
+            ParentWindowHandle = Handle.ToInt32().ToString();
             return OpenBrowser(Address, Type);
         }
 
@@ -148,9 +148,9 @@ namespace ZalreTix
                 sendArgs += "<type>" + type[(int)Type] + "</type>";
             }
 
-            if (!string.IsNullOrEmpty(SendCurrentProcessID))
+            if (!string.IsNullOrEmpty(ParentWindowHandle))
             {
-                sendArgs += "<parent>" + SendCurrentProcessID + "</parent>";
+                sendArgs += "<parent>" + ParentWindowHandle + "</parent>";
             }
 
      

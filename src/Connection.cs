@@ -167,7 +167,7 @@ namespace ZalreTix
                                 else
                                 {
                                     String strEvent = strInput.Substring(strInput.Length - 1, 1);
-                                    bool bCreate = strEvent.Equals("1") ? true : false;
+                                    bool bCreate = strEvent.Equals("1");
 
                                     // send result code
                                     cef.InvokeResult("[\"code\",\"" + strResult + "\"]", bCreate, false);

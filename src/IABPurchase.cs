@@ -224,8 +224,7 @@ namespace ZalreTix
             // The order is cleared after every dialog, so each purchase needs a fresh
             // launchPurchaseFlow call.
             purchase.Dispose();
-            purchase = null;
-            iab.mPurchaseBox = purchase;
+            iab.mPurchaseBox = null;
             Release();
 
             return bRun;

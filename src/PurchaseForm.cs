@@ -128,7 +128,7 @@ namespace ZalreTix
             // Without an access token this opens the plain store link. With one, it opens the jump
             // page, which receives the token and the cash info page.
             if( token != string.Empty )
-                strUrl = StoreUrl.WindowUrl + "/jump.aspx?authToken=" + token + "&url=" + StoreUrl.WindowUrl + "/user/cash_info.aspx&lang=" + StoreUrl.LanageCode;
+                strUrl = StoreUrl.WindowUrl + "/jump.aspx?authToken=" + token + "&url=" + StoreUrl.WindowUrl + "/user/cash_info.aspx&lang=" + StoreUrl.LanguageCode;
       
             System.Diagnostics.Process.Start(strUrl);
       

@@ -24,7 +24,7 @@ namespace ZalreTix
         #endregion
         public event RequestDoWork RequestHandler;
         private HttpWebRequest wreq;
-        private System.IO.Stream PostDatasatream;
+        private System.IO.Stream PostDataStream;
         private System.IO.Stream respPostDataStream;
         private System.Net.HttpWebResponse wresp;
         private System.IO.StreamReader readerPost;
@@ -65,10 +65,10 @@ namespace ZalreTix
                     wreq.ContentLength = Postarraydata.Length;
                     try
                     {
-                        PostDatasatream = wreq.GetRequestStream();
+                        PostDataStream = wreq.GetRequestStream();
 
-                        PostDatasatream.Write(Postarraydata, 0, Postarraydata.Length);
-                        PostDatasatream.Close();
+                        PostDataStream.Write(Postarraydata, 0, Postarraydata.Length);
+                        PostDataStream.Close();
                     }
                     catch (WebException webExcp)
                     {
@@ -119,7 +119,6 @@ namespace ZalreTix
             }
 
             BelreNiaSDK_Result r = new BelreNiaSDK_Result();
-            r.Clear();
 
 
             bool result = false;

@@ -340,9 +340,8 @@ namespace ZalreTix
                                         resultMesage.returnMessage = StateCode.getStateCodeString(StateCode.eType.login, (StateCode.eStateCdoe)iCode) + " " + errorCode;
                                     }
                                 }
-                                catch (Exception ex)
+                                catch (Exception)
                                 {
-                                    string msg = ex.Message;
                                     resultMesage.Code = (int)StateCode.eStateCdoe.ERROR_CODE_LOGIN_CONNECTED_UNKNOWN;
                                     resultMesage.returnMessage = StateCode.getStateCodeString(StateCode.eType.login, StateCode.eStateCdoe.ERROR_CODE_LOGIN_CONNECTED_UNKNOWN) + " " + errorCode;
                                 }

@@ -23,7 +23,7 @@ namespace ZalreTix
         /// just stored while no other getter runs at the same time.
         /// </summary>
         private static string Val = string.Empty;
-        public static string LanageCode = "ko";
+        public static string LanguageCode = "ko";
 
         public static string oauthUrl
         {

@@ -228,9 +228,8 @@ namespace ZalreTix.facebook
                                         break;
                                 }
                             }
-                            catch (Exception ex)
+                            catch (Exception)
                             {
-                                string err = ex.Message;
                                 resultFail.Code = (int)StateCode.eStateCdoe.ERROR_CODE_LOGIN_CONNECTED_UNKNOWN;
                                 resultFail.returnMessage = StateCode.getStateCodeString(
                                     StateCode.eType.login,

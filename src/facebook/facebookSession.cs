@@ -173,7 +173,7 @@ namespace ZalreTix.facebook
 
         public bool CheckExpires()
         {
-            DateTime crrentTime = System.DateTime.Now;
+            DateTime currentTime = System.DateTime.Now;
             string expires = get(SESSION_HOLDING_TIME);
             if (expires == string.Empty)
             {
@@ -181,9 +181,9 @@ namespace ZalreTix.facebook
             }
 
             //세션 만료 여부 체크
-            long currenTicks = Convert.ToInt64(expires);
+            long expiresTicks = Convert.ToInt64(expires);
             // Stored ticks earlier than now mean the token has expired.
-            if (currenTicks < crrentTime.Ticks)
+            if (expiresTicks < currentTime.Ticks)
             {
                 return false;
             }

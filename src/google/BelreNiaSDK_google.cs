@@ -125,10 +125,9 @@ namespace ZalreTix.google
                 }
                 else
                 {
-                    bool keeplogin = GGSession.KeepKLogin;
                     // bRefresh defaults to true, so this sends the stored refresh token; the
                     // access token passed as authCode is not used on that path.
-                    AppLogin(GGSession.get(googleSession.SESSION_ACCESS), keeplogin);
+                    AppLogin(GGSession.get(googleSession.SESSION_ACCESS), GGSession.KeepKLogin);
                 }
                
                 return BelreNiaSDK.eSessionOpenType.SESSION_CONNECTED;

@@ -107,8 +107,7 @@ namespace ZalreTix.kakao
                 }
                 else
                 {
-                    bool keeplogin = KKSession.KeepKLogin;
-                    AppLogin(KKSession.get(kakaoSession.SESSION_ACCESS), keeplogin);
+                    AppLogin(KKSession.get(kakaoSession.SESSION_ACCESS), KKSession.KeepKLogin);
                 }
                 return BelreNiaSDK.eSessionOpenType.SESSION_CONNECTED;
             }

@@ -164,9 +164,9 @@ namespace ZalreTix.kakao
 
             BelreNiaSDK.LogBox("session response received");
 
-            KKAccessToken ggToken = JsonReader.Deserialize<KKAccessToken>(req);
+            KKAccessToken kkToken = JsonReader.Deserialize<KKAccessToken>(req);
          
-            if (ggToken == null)
+            if (kkToken == null)
             {
                 BelreNiaSDK.LogBox("SessionRequestDoWork : sessionToken error");
                 if (SessionEvent != null)
@@ -181,17 +181,17 @@ namespace ZalreTix.kakao
             // expires_in is in seconds and is stored as local-clock ticks. For example, "3600"
             // becomes DateTime.Now plus one hour in ticks, which CheckExpires then compares
             // against.
-            DateTime donetime = DateTime.Now.AddSeconds(Convert.ToInt64(ggToken.expires_in));
+            DateTime donetime = DateTime.Now.AddSeconds(Convert.ToInt64(kkToken.expires_in));
             long holdingtime = donetime.Ticks;
           
             // A refresh response may leave out refresh_token, so the one already held is kept.
-            if(ggToken.refresh_token == null)
+            if(kkToken.refresh_token == null)
             {
-                ggToken.refresh_token = get(SESSION_REFRESH);
+                kkToken.refresh_token = get(SESSION_REFRESH);
             }
-            resetSession(ggToken.access_token, ggToken.token_type, holdingtime.ToString(), ggToken.refresh_token);
+            resetSession(kkToken.access_token, kkToken.token_type, holdingtime.ToString(), kkToken.refresh_token);
             
-            SetOAuthInfo(ggToken.access_token, ggToken.token_type, holdingtime.ToString(), ggToken.refresh_token);
+            SetOAuthInfo(kkToken.access_token, kkToken.token_type, holdingtime.ToString(), kkToken.refresh_token);
 
             if(SessionEvent != null)
             {
