@@ -51,7 +51,7 @@ namespace ZalreTix
       {
         this.DialogResult = DialogResult.Cancel;
         BelreNiaSDK_LOG.PushLog("Browser Error - Open Fail");
-        cef.InvokeResult("[\"error\",\"-9\"]", false, false);
+        cef.InvokeResult("[\"error\",\"" + (int)BelreNiaSDK_CEF.eErrType.ERR_NOT_FOUND_BROWSER + "\"]", false, false);
 
         this.Close();
       }
